@@ -65,6 +65,8 @@ namespace Shooter
         public override void Update(GameTime delta)
         {
             base.Update(delta);
+            // The ring grows by its own size each second.
+            mExplosionScale += (float)delta.ElapsedGameTime.TotalSeconds;
             mParticleEngine.EmitterLocation = Position;
             // Emission follows mSpawnNew, so new particles only appear during the first 200 ms.
             mParticleEngine.Update(mSpawnNew);

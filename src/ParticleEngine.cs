@@ -17,6 +17,7 @@ namespace Shooter
 		Engine,
 		Explosion,
 		Teleport,
+		Death,
 	}
 
 	public class ParticleEngine
