@@ -61,6 +61,7 @@ namespace Shooter
                 // Each delivered part grows the mothership by 0.25 scale.
                 mothership.Scale += 0.25f;
                 Destroy();
+                Universe.GetInstance().Player.CollectedMothershipPart();
                 return false;
             }
 
