@@ -37,6 +37,10 @@ namespace Shooter
         private bool mDrawManeuverMessage;
         private Timer mDrawManeuverTimer;
 
+        private bool mShowShop;
+        private bool mShowInfo;
+        private KeyboardState mOldKeyboardState;
+
         public HUD()
         {
             // System.Timers.Timer raises Elapsed on a thread-pool thread, so the flags it clears
@@ -87,6 +91,44 @@ namespace Shooter
 
         public void Update()
         {
+            Update(Keyboard.GetState());
+        }
+
+        /// <summary>
+        /// B opens and closes the shop while the player can buy, its number keys buy, I shows the
+        /// game info, and W, A, S or D tells the player that the arrows steer. A key counts on the
+        /// frame it goes down, so a held key counts once.
+        /// </summary>
+        public void Update(KeyboardState keyboard)
+        {
+            if (WasPressed(keyboard, Keys.B))
+            {
+                mShowShop = !mShowShop;
+            }
+            // The shop closes when the buying window after a mothership contact ends.
+            mShowShop &= mPlayer.CanBuy;
+            for (int i = 0; mShowShop && i < Shop.PRICES.Length; i++)
+            {
+                if (WasPressed(keyboard, Keys.D1 + i))
+                {
+                    Shop.Buy(mPlayer, i);
+                }
+            }
+            if (WasPressed(keyboard, Keys.I))
+            {
+                mShowInfo = !mShowInfo;
+            }
+            if (WasPressed(keyboard, Keys.W) || WasPressed(keyboard, Keys.A) ||
+                WasPressed(keyboard, Keys.S) || WasPressed(keyboard, Keys.D))
+            {
+                EnableManeuverMessage();
+            }
+            mOldKeyboardState = keyboard;
+        }
+
+        private bool WasPressed(KeyboardState keyboard, Keys key)
+        {
+            return keyboard.IsKeyDown(key) && mOldKeyboardState.IsKeyUp(key);
         }
 
         public void Draw(SpriteBatch batch)
@@ -227,6 +269,25 @@ namespace Shooter
                 batch.DrawString(mFontMedium, txt, pos, Color.Yellow);
             }
 
+            if (mShowShop)
+            {
+                string[] lines = new string[Shop.PRICES.Length];
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    lines[i] = "'" + (i + 1) + "' " + Shop.NAMES[i] + " - " + Shop.PRICES[i] + " metal";
+                }
+                DrawPanel(batch, "Shop", lines);
+            }
+
+            if (mShowInfo)
+            {
+                string objective = mPlayer.CurrentObjective != null ? mPlayer.CurrentObjective.Text : "All objectives done";
+                DrawPanel(batch, "Game info", new string[] {
+                    "Arrow keys: fly", "Mouse: aim", "Left button: fire",
+                    "Right button: fire a missile (20 metal)", "'B': open the shop at the mothership",
+                    "'I': show or hide this", "Objective: " + objective });
+            }
+
             batch.End();
 
             // The marker needs additive blending, so it gets its own batch after the main batch
@@ -238,6 +299,20 @@ namespace Shooter
                 batch.Draw(mObjectiveMarker, worldPosObjective, Color.White);
 
                 batch.End();
+            }
+        }
+
+        /// <summary>
+        /// A title and lines of text on the HUD's panel, in the middle of the screen.
+        /// </summary>
+        private void DrawPanel(SpriteBatch batch, string title, string[] lines)
+        {
+            Vector2 pos = new Vector2(250, 250);
+            batch.Draw(mHudBG, new Rectangle((int)pos.X - 20, (int)pos.Y - 20, 560, 80 + 25 * lines.Length), Color.White);
+            batch.DrawString(mFontMedium, title, pos, Color.Yellow);
+            for (int i = 0; i < lines.Length; i++)
+            {
+                batch.DrawString(mFont, lines[i], pos + new Vector2(0, 45 + 25 * i), Color.White);
             }
         }
 
