@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace Shooter.Tests
+{
+    /// <summary>
+    /// The real game, one for the whole run, on a thread of its own (its window and graphics
+    /// belong to the thread that made them). Tests hand it work with Run; a frame is one update
+    /// of 1/60 s of game time and one draw, about as long in real time, as the game's timers count
+    /// real time.
+    /// </summary>
+    public class GameFixture : IDisposable
+    {
+        class TestGame : Game1
+        {
+            TimeSpan mTotal;
+
+            public void Frame()
+            {
+                TimeSpan step = TimeSpan.FromSeconds(1 / 60.0);
+                mTotal += step;
+                GameTime time = new GameTime(mTotal, step);
+                Update(time);
+                Draw(time);
+                Thread.Sleep(15);
+            }
+        }
+
+        readonly BlockingCollection<Action> mWork = new BlockingCollection<Action>();
+        readonly Thread mThread;
+        TestGame mGame;
+
+        public Vector2 StartPosition;
+        public Vector2 StartCameraTarget;
+        public bool StartFrozen;
+        public bool StartGodMode;
+
+        public GameFixture()
+        {
+            mThread = new Thread(() =>
+            {
+                using (mGame = new TestGame())
+                {
+                    foreach (Action work in mWork.GetConsumingEnumerable())
+                    {
+                        work();
+                    }
+                }
+            });
+            mThread.Start();
+            Run(() =>
+            {
+                // The first frame loads the content and builds the universe.
+                mGame.RunOneFrame();
+                Frames(2);
+                StartPosition = Player.Body.Position;
+                StartCameraTarget = Universe.Camera.ScreenCenter - Universe.Camera.CameraPosition;
+                StartFrozen = Player.Frozen;
+                StartGodMode = Player.IsGodMode;
+            });
+        }
+
+        public Universe Universe
+        {
+            get { return Universe.GetInstance(); }
+        }
+
+        public Player Player
+        {
+            get { return Universe.Player; }
+        }
+
+        public Enemy[] Enemies
+        {
+            get { return Universe.Ships.OfType<Enemy>().ToArray(); }
+        }
+
+        /// <summary>
+        /// Runs the work on the game's thread and waits for it; what it throws is thrown here.
+        /// </summary>
+        public void Run(Action work)
+        {
+            TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
+            mWork.Add(() =>
+            {
+                try
+                {
+                    work();
+                    done.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            done.Task.GetAwaiter().GetResult();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                mGame.Frame();
+            }
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds, at most maxFrames of them.
+        /// </summary>
+        public void FramesUntil(Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                mGame.Frame();
+            }
+            Assert.True(condition(), "the condition did not come true in " + maxFrames + " frames");
+        }
+
+        /// <summary>
+        /// Takes the enemies out, so that none comes between a test and what it looks at.
+        /// </summary>
+        public void ClearEnemies()
+        {
+            foreach (Enemy enemy in Enemies)
+            {
+                enemy.Destroy();
+            }
+            Frames(1);
+        }
+
+        public Enemy SpawnEnemy(Vector2 offsetFromPlayer)
+        {
+            Enemy enemy = new Enemy(Player.Body.Position + offsetFromPlayer, Universe.World);
+            Universe.Spawn(enemy);
+            return enemy;
+        }
+
+        public void Dispose()
+        {
+            mWork.CompleteAdding();
+            mThread.Join();
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}

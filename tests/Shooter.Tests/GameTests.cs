@@ -1,0 +1,212 @@
+using System.Linq;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace Shooter.Tests
+{
+    [Collection("Game")]
+    public class GameTests
+    {
+        readonly GameFixture mGame;
+
+        public GameTests(GameFixture game)
+        {
+            mGame = game;
+        }
+
+        static Vector2 SpawnPoint(Universe universe)
+        {
+            return universe.Mothership.Body.Position + new Vector2(-0.5f, 4);
+        }
+
+        [Fact]
+        public void StartsAtTheSpawnPointFrozenWhileTheCameraPansThereFromTheOrigin()
+        {
+            Vector2 spawn = SpawnPoint(mGame.Universe);
+            Assert.Equal(spawn, mGame.StartPosition);
+            Assert.True(mGame.StartFrozen);
+            Assert.True(mGame.StartGodMode);
+            // A few frames into the 1.5 s pan, the camera looks at a point just off the origin,
+            // on the way to the spawn point.
+            float along = Vector2.Dot(mGame.StartCameraTarget, spawn * 64) / (spawn * 64).LengthSquared();
+            Assert.InRange(along, 0.01f, 0.1f);
+            Assert.Equal(0, mGame.StartCameraTarget.X * spawn.Y - mGame.StartCameraTarget.Y * spawn.X, 2);
+        }
+
+        [Fact]
+        public void TheEngineFliesThePlayerAndTheCameraFollows()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                // Past any camera pan.
+                mGame.Frames(100);
+                Player player = mGame.Player;
+                Vector2 start = player.Position;
+                for (int i = 0; i < 30; i++)
+                {
+                    player.Engine.ThrusterOutput = 1f;
+                    player.Engine.Thrust(-Vector2.UnitX);
+                    mGame.Frames(1);
+                }
+                Assert.True(player.Position.X < start.X - 20, "the player did not fly left");
+                Assert.Equal(start.Y, player.Position.Y, 1);
+                Camera camera = mGame.Universe.Camera;
+                Assert.Equal(camera.ScreenCenter - player.Position, camera.CameraPosition);
+            });
+        }
+
+        [Fact]
+        public void ABulletDamagesAnEnemyAndASecondKillsItScatteringMetal()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                Player player = mGame.Player;
+                player.IsGodMode = true;
+                mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
+                Enemy enemy = mGame.SpawnEnemy(new Vector2(2.5f, 0));
+                int metal = player.Metal;
+
+                FireAt(player, enemy);
+                mGame.FramesUntil(() => enemy.Health < 2, 60);
+                Assert.Equal(1, enemy.Health);
+                Assert.True(enemy.Alive);
+
+                FireAt(player, enemy);
+                mGame.FramesUntil(() => !enemy.Alive, 60);
+                mGame.Frames(1);
+                Assert.DoesNotContain(enemy, mGame.Universe.Ships);
+                // The dropped metal is drawn in by the tractor beam and picked up.
+                mGame.FramesUntil(() => player.Metal > metal + 10, 300);
+            });
+        }
+
+        void FireAt(Player player, Enemy enemy)
+        {
+            mGame.FramesUntil(() => player.Weapon.CanFire(), 120);
+            player.Direction = Vector2.Normalize(enemy.Body.Position - player.Body.Position);
+            player.Weapon.Fire();
+        }
+
+        [Fact]
+        public void AMissileTurnsTowardsAnEnemyWithinReach()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                Player player = mGame.Player;
+                player.IsGodMode = true;
+                // Off the line of fire: a shot that flew straight would pass it by.
+                Enemy enemy = mGame.SpawnEnemy(new Vector2(4f, -1.6f));
+                mGame.FramesUntil(() => player.SecondaryWeapon.CanFire(), 120);
+                player.Direction = Vector2.UnitX;
+                player.SecondaryWeapon.Fire();
+                mGame.FramesUntil(() => enemy.Health < 2, 90);
+            });
+        }
+
+        [Fact]
+        public void TheSpawnerBringsAnEnemyEveryFourSeconds()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                mGame.FramesUntil(() => mGame.Enemies.Length == 1, 250);
+                mGame.Frames(235);
+                Assert.Single(mGame.Enemies);
+                mGame.Frames(10);
+                Assert.Equal(2, mGame.Enemies.Length);
+            });
+        }
+
+        [Fact]
+        public void AnEnemyWithinReachChasesAndFiresAtThePlayer()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                Player player = mGame.Player;
+                mGame.FramesUntil(() => !player.Frozen, 120);
+                player.IsGodMode = false;
+                int health = player.Health;
+                Enemy enemy = mGame.SpawnEnemy(new Vector2(4f, 0));
+                mGame.FramesUntil(() => player.Health < health, 60);
+                Assert.True((enemy.Position - player.Position).Length() < 4 * 64, "the enemy did not close in");
+                player.IsGodMode = true;
+            });
+        }
+
+        [Fact]
+        public void EnemiesBounceOffThePlayer()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                Player player = mGame.Player;
+                player.IsGodMode = true;
+                Enemy enemy = mGame.SpawnEnemy(new Vector2(2f, 0));
+                enemy.Body.LinearVelocity = new Vector2(-6f, 0);
+                float closest = float.MaxValue;
+                for (int i = 0; i < 30; i++)
+                {
+                    mGame.Frames(1);
+                    closest = System.Math.Min(closest, (enemy.Body.Position - player.Body.Position).Length());
+                }
+                // The hulls' radii are 0.5 and 0.4.
+                Assert.InRange(closest, 0.85f, 1.5f);
+                Assert.True(player.Body.LinearVelocity.X < 0, "the player was not pushed");
+            });
+        }
+
+        [Fact]
+        public void MetalTouchingTheHullIsPickedUpAndTheBeamHoldsNoMoreThanItsCapacity()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                Player player = mGame.Player;
+                mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
+                int metal = player.Metal;
+                mGame.Universe.CreateMetal(player.Body.Position, 3, Vector2.Zero);
+                mGame.Frames(1);
+                Assert.Equal(metal + 3, player.Metal);
+
+                for (int i = 0; i < 4; i++)
+                {
+                    mGame.Universe.CreateMetal(player.Body.Position + new Vector2(2f, i * 0.4f - 0.6f), 1, Vector2.Zero);
+                }
+                mGame.Frames(1);
+                Assert.Equal(player.TractorBeamCapacity, player.beamingMetalList.Count);
+            });
+        }
+
+        [Fact]
+        public void DeathDropsHalfTheMetalAndRespawnsWithFullHealth()
+        {
+            mGame.Run(() =>
+            {
+                mGame.ClearEnemies();
+                Player player = mGame.Player;
+                mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
+                Vector2 spawn = SpawnPoint(mGame.Universe);
+                player.Body.Position = spawn;
+                player.Body.LinearVelocity = Vector2.Zero;
+                player.Metal = 40;
+                player.IsGodMode = false;
+
+                player.TakeDamage(player.Health);
+
+                Assert.Equal(player.MaxHealth, player.Health);
+                Assert.Equal(0, player.Metal);
+                Assert.Equal(spawn, player.Body.Position);
+                Assert.True(player.Frozen);
+                Assert.True(player.IsGodMode);
+                // Having died on the spawn point, the player picks its dropped half up at once.
+                mGame.Frames(1);
+                Assert.Equal(20, player.Metal);
+            });
+        }
+    }
+}
