@@ -303,11 +303,11 @@ namespace Shooter
         }
 
         /// <summary>
-        /// A title and lines of text on the HUD's panel, in the middle of the screen.
+        /// A title and lines of text on the HUD's panel, top right, clear of the ship in the middle.
         /// </summary>
         private void DrawPanel(SpriteBatch batch, string title, string[] lines)
         {
-            Vector2 pos = new Vector2(250, 250);
+            Vector2 pos = new Vector2(460, 50);
             batch.Draw(mHudBG, new Rectangle((int)pos.X - 20, (int)pos.Y - 20, 560, 80 + 25 * lines.Length), Color.White);
             batch.DrawString(mFontMedium, title, pos, Color.Yellow);
             for (int i = 0; i < lines.Length; i++)

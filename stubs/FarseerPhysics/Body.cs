@@ -107,8 +107,8 @@ namespace FarseerPhysics.Dynamics
         }
 
         /// <summary>
-        /// Semi-implicit Euler: gravity and the forces change the velocity, damping slows it, then it moves the body.
-        /// The forces are used up.
+        /// Semi-implicit Euler: gravity and the forces change the velocity, damping slows it, then
+        /// it moves the body. The forces are used up.
         /// </summary>
         internal void Integrate(float dt, Vector2 gravity)
         {

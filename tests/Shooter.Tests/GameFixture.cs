@@ -122,14 +122,17 @@ namespace Shooter.Tests
         }
 
         /// <summary>
-        /// Takes the enemies out, so that none comes between a test and what it looks at.
+        /// Takes the enemies out and stops the player where no enemy spawns and the mothership is
+        /// out of reach, so that nothing comes between a test and what it looks at.
         /// </summary>
-        public void ClearEnemies()
+        public void Quiet()
         {
             foreach (Enemy enemy in Enemies)
             {
                 enemy.Destroy();
             }
+            Player.Body.Position = new Vector2(-0.5f, -11);
+            Player.Body.LinearVelocity = Vector2.Zero;
             Frames(1);
         }
 

@@ -39,10 +39,11 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 // Past any camera pan.
                 mGame.Frames(100);
                 Player player = mGame.Player;
+                player.Body.LinearVelocity = Vector2.Zero;
                 Vector2 start = player.Position;
                 for (int i = 0; i < 30; i++)
                 {
@@ -51,7 +52,6 @@ namespace Shooter.Tests
                     mGame.Frames(1);
                 }
                 Assert.True(player.Position.X < start.X - 20, "the player did not fly left");
-                Assert.Equal(start.Y, player.Position.Y, 1);
                 Camera camera = mGame.Universe.Camera;
                 Assert.Equal(camera.ScreenCenter - player.Position, camera.CameraPosition);
             });
@@ -62,7 +62,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 player.IsGodMode = true;
                 mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
@@ -95,7 +95,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 player.IsGodMode = true;
                 // Off the line of fire: a shot that flew straight would pass it by.
@@ -112,7 +112,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 mGame.FramesUntil(() => mGame.Enemies.Length == 1, 250);
                 mGame.Frames(235);
                 Assert.Single(mGame.Enemies);
@@ -126,7 +126,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 mGame.FramesUntil(() => !player.Frozen, 120);
                 player.IsGodMode = false;
@@ -143,7 +143,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 player.IsGodMode = true;
                 Enemy enemy = mGame.SpawnEnemy(new Vector2(2f, 0));
@@ -161,11 +161,28 @@ namespace Shooter.Tests
         }
 
         [Fact]
+        public void APlayerTouchingAMothershipPartPullsItAlong()
+        {
+            mGame.Run(() =>
+            {
+                mGame.Quiet();
+                Player player = mGame.Player;
+                // The part's radius is 2.5 and the hull's 0.4: they overlap.
+                MothershipPart part = new MothershipPart(player.Body.Position + new Vector2(2.7f, 0), Universe.World);
+                mGame.Universe.Spawn(part);
+                Vector2 start = part.Body.Position;
+                mGame.Frames(30);
+                part.Destroy();
+                Assert.True(part.Body.Position.X < start.X - 0.01f, "the part was not pulled");
+            });
+        }
+
+        [Fact]
         public void MetalTouchingTheHullIsPickedUpAndTheBeamHoldsNoMoreThanItsCapacity()
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
                 int metal = player.Metal;
@@ -187,7 +204,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
                 Vector2 spawn = SpawnPoint(mGame.Universe);

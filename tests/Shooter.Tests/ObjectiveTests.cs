@@ -18,7 +18,7 @@ namespace Shooter.Tests
         {
             mGame.Run(() =>
             {
-                mGame.ClearEnemies();
+                mGame.Quiet();
                 Player player = mGame.Player;
                 Mothership mothership = mGame.Universe.Mothership;
                 while (player.CurrentObjective != null)
