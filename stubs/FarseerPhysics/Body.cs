@@ -50,7 +50,6 @@ namespace FarseerPhysics.Dynamics
         internal readonly World World;
         internal Fixture Fixture;
         internal float Inertia;
-        float mMass;
         Vector2 mForce;
         float mTorque;
 
@@ -77,11 +76,7 @@ namespace FarseerPhysics.Dynamics
             world.AddBody(this);
         }
 
-        public float Mass
-        {
-            get { return mMass; }
-            set { mMass = value; }
-        }
+        public float Mass { get; set; }
 
         /// <summary>
         /// All shapes are centred on the body's position.
@@ -93,7 +88,7 @@ namespace FarseerPhysics.Dynamics
 
         internal float InverseMass
         {
-            get { return BodyType == BodyType.Dynamic && mMass > 0 ? 1f / mMass : 0f; }
+            get { return BodyType == BodyType.Dynamic && Mass > 0 ? 1f / Mass : 0f; }
         }
 
         public void ApplyForce(Vector2 force)

@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Threading;
 using Microsoft.Xna.Framework;
 using Xunit;
 
