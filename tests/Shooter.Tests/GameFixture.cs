@@ -122,8 +122,9 @@ namespace Shooter.Tests
         }
 
         /// <summary>
-        /// Takes the enemies out and stops the player where no enemy spawns and the mothership is
-        /// out of reach, so that nothing comes between a test and what it looks at.
+        /// Takes the enemies out, stops the player where no enemy spawns and the mothership is out
+        /// of reach, and lets the beam pull in what it holds, so that nothing comes between a test
+        /// and what it looks at.
         /// </summary>
         public void Quiet()
         {
@@ -134,6 +135,7 @@ namespace Shooter.Tests
             Player.Body.Position = new Vector2(-0.5f, -11);
             Player.Body.LinearVelocity = Vector2.Zero;
             Frames(1);
+            FramesUntil(() => Player.beamingMetalList.Count == 0, 300);
         }
 
         public Enemy SpawnEnemy(Vector2 offsetFromPlayer)

@@ -63,7 +63,6 @@ namespace Shooter.Tests
                 mGame.Quiet();
                 Player player = mGame.Player;
                 player.IsGodMode = true;
-                mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
                 Enemy enemy = mGame.SpawnEnemy(new Vector2(2.5f, 0));
                 int metal = player.Metal;
 
@@ -111,11 +110,13 @@ namespace Shooter.Tests
             mGame.Run(() =>
             {
                 mGame.Quiet();
-                mGame.FramesUntil(() => mGame.Enemies.Length == 1, 250);
+                // Quiet may have run long enough for one to come already: count from there.
+                int enemies = mGame.Enemies.Length;
+                mGame.FramesUntil(() => mGame.Enemies.Length == enemies + 1, 250);
                 mGame.Frames(235);
-                Assert.Single(mGame.Enemies);
+                Assert.Equal(enemies + 1, mGame.Enemies.Length);
                 mGame.Frames(10);
-                Assert.Equal(2, mGame.Enemies.Length);
+                Assert.Equal(enemies + 2, mGame.Enemies.Length);
             });
         }
 
@@ -182,7 +183,6 @@ namespace Shooter.Tests
             {
                 mGame.Quiet();
                 Player player = mGame.Player;
-                mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
                 int metal = player.Metal;
                 mGame.Universe.CreateMetal(player.Body.Position, 3, Vector2.Zero);
                 mGame.Frames(1);
@@ -204,7 +204,6 @@ namespace Shooter.Tests
             {
                 mGame.Quiet();
                 Player player = mGame.Player;
-                mGame.FramesUntil(() => player.beamingMetalList.Count == 0, 300);
                 Vector2 spawn = SpawnPoint(mGame.Universe);
                 player.Body.Position = spawn;
                 player.Body.LinearVelocity = Vector2.Zero;
