@@ -52,6 +52,8 @@ namespace Shooter.Tests
                     }
                 }
             });
+            // The teardown can hang in the graphics driver: a background thread lets the run end.
+            mThread.IsBackground = true;
             mThread.Start();
             Run(() =>
             {
@@ -148,7 +150,7 @@ namespace Shooter.Tests
         public void Dispose()
         {
             mWork.CompleteAdding();
-            mThread.Join();
+            mThread.Join(TimeSpan.FromSeconds(10));
         }
     }
 
