@@ -1,3 +1,4 @@
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -221,6 +222,44 @@ namespace Shooter.Tests
                 mGame.Frames(1);
                 Assert.Equal(20, player.Metal);
             });
+        }
+
+        [Fact]
+        public void DockedAtTheMothershipADamagedPlayerHealsOneEvery181UpdatesUpToItsMaxHealth()
+        {
+            mGame.Run(() =>
+            {
+                mGame.Quiet();
+                // Regeneration stops with the buying window, 200 ms after the last contact.
+                Thread.Sleep(300);
+                Player player = mGame.Player;
+                player.Health = player.MaxHealth;
+                player.IsGodMode = false;
+                player.TakeDamage(1);
+                player.Body.Position = mGame.Universe.Mothership.Body.Position;
+                FramesWithoutEnemies(180);
+                Assert.Equal(player.MaxHealth - 1, player.Health);
+                FramesWithoutEnemies(1);
+                Assert.Equal(player.MaxHealth, player.Health);
+                FramesWithoutEnemies(181);
+                Assert.Equal(player.MaxHealth, player.Health);
+                player.IsGodMode = true;
+            });
+        }
+
+        /// <summary>
+        /// Takes each enemy out as it comes, before it can hurt the player.
+        /// </summary>
+        void FramesWithoutEnemies(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                foreach (Enemy enemy in mGame.Enemies)
+                {
+                    enemy.Destroy();
+                }
+                mGame.Frames(1);
+            }
         }
     }
 }

@@ -1,15 +1,22 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Shooter.Tests
 {
+    /// <summary>
+    /// The HUD's keys: the shop at the mothership, the game info panel and the maneuver message.
+    /// </summary>
     [Collection("Game")]
-    public class ShopTests
+    public class HudTests
     {
         readonly GameFixture mGame;
 
-        public ShopTests(GameFixture game)
+        public HudTests(GameFixture game)
         {
             mGame = game;
         }
@@ -24,6 +31,16 @@ namespace Shooter.Tests
                 Game1.Instance.HUD.Update(new KeyboardState(key));
                 Game1.Instance.HUD.Update(new KeyboardState());
             }
+        }
+
+        /// <summary>
+        /// Counts the pixels within the area of the frame last drawn that match.
+        /// </summary>
+        int CountPixels(Rectangle area, Func<Color, bool> match)
+        {
+            Color[] pixels = new Color[area.Width * area.Height];
+            Game1.Instance.GraphicsDevice.GetBackBufferData(area, pixels, 0, pixels.Length);
+            return pixels.Count(match);
         }
 
         [Fact]
@@ -79,6 +96,45 @@ namespace Shooter.Tests
                 Press(Keys.B, Keys.D1);
                 Assert.Equal(100, player.Metal);
                 Assert.Equal(maxHealth, player.MaxHealth);
+            });
+        }
+
+        [Fact]
+        public void IShowsTheGameInfoPanelTopRightAndASecondIHidesIt()
+        {
+            mGame.Run(() =>
+            {
+                mGame.Quiet();
+                // Most of the panel is the HUD's background colour.
+                Rectangle panel = new Rectangle(440, 30, 560, 255);
+                Color background = new Color(32, 48, 80);
+                Func<bool> shown = () => CountPixels(panel, c => c == background) > panel.Width * panel.Height / 2;
+                Assert.False(shown());
+                Press(Keys.I);
+                mGame.Frames(1);
+                Assert.True(shown());
+                Press(Keys.I);
+                mGame.Frames(1);
+                Assert.False(shown());
+            });
+        }
+
+        [Fact]
+        public void WShowsTheManeuverMessageForTwoAndAHalfSeconds()
+        {
+            mGame.Run(() =>
+            {
+                mGame.Quiet();
+                // The message's yellow letters, in a strip clear of the other texts.
+                Rectangle strip = new Rectangle(80, 200, 700, 40);
+                Func<bool> shown = () => CountPixels(strip, c => c.R > 200 && c.G > 200 && c.B < 100) > 500;
+                Assert.False(shown());
+                Stopwatch watch = Stopwatch.StartNew();
+                Press(Keys.W);
+                mGame.Frames(1);
+                Assert.True(shown());
+                mGame.FramesUntil(() => !shown(), 300);
+                Assert.InRange(watch.Elapsed.TotalSeconds, 2.4, 3.5);
             });
         }
     }
