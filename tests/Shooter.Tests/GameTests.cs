@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -237,22 +238,25 @@ namespace Shooter.Tests
                 player.IsGodMode = false;
                 player.TakeDamage(1);
                 player.Body.Position = mGame.Universe.Mothership.Body.Position;
-                FramesWithoutEnemies(180);
-                Assert.Equal(player.MaxHealth - 1, player.Health);
-                FramesWithoutEnemies(1);
+                int frames = FramesWithoutEnemies(600, () => player.Health == player.MaxHealth);
                 Assert.Equal(player.MaxHealth, player.Health);
-                FramesWithoutEnemies(181);
+                // A frame that stalls past the 200 ms window starts the countdown again: the heal
+                // can come later, never sooner.
+                Assert.True(frames >= 181, "healed after " + frames + " updates");
+                FramesWithoutEnemies(181, () => false);
                 Assert.Equal(player.MaxHealth, player.Health);
                 player.IsGodMode = true;
             });
         }
 
         /// <summary>
-        /// Takes each enemy out as it comes, before it can hurt the player.
+        /// Runs frames until the condition holds, at most maxFrames, taking each enemy out as it
+        /// comes so that none hurts the player; returns how many ran.
         /// </summary>
-        void FramesWithoutEnemies(int count)
+        int FramesWithoutEnemies(int maxFrames, Func<bool> condition)
         {
-            for (int i = 0; i < count; i++)
+            int frames = 0;
+            for (; frames < maxFrames && !condition(); frames++)
             {
                 foreach (Enemy enemy in mGame.Enemies)
                 {
@@ -260,6 +264,7 @@ namespace Shooter.Tests
                 }
                 mGame.Frames(1);
             }
+            return frames;
         }
     }
 }
