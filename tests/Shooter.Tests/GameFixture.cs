@@ -42,6 +42,9 @@ namespace Shooter.Tests
 
         public GameFixture()
         {
+            // The game's timers tick on the thread pool, where the test run blocks threads of its
+            // own (Run waits on one): with no thread free, a tick would come late.
+            ThreadPool.SetMinThreads(16, 16);
             mThread = new Thread(() =>
             {
                 using (mGame = new TestGame())
