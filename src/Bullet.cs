@@ -52,6 +52,7 @@ namespace Shooter
 
         void mTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
+            mTimer.Stop();
             Destroy();
         }
 

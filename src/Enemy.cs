@@ -251,10 +251,16 @@ namespace Shooter
 
         /// <summary>
         /// Runs on a timer thread every 1.5 s while searching and changes direction and thrust
-        /// outside of Update.
+        /// outside of Update. A tick that comes once the enemy is dead or no longer searching
+        /// stops the timer instead.
         /// </summary>
         void mChangeDirectionTimer_elapsed(object sender, ElapsedEventArgs e)
         {
+            if (!mAlive || mCurrentState != EState.Searching)
+            {
+                mChangeDirectionTimer.Stop();
+                return;
+            }
             mDirection = RandomNormalizedVector();
             Engine.ThrusterOutput = MathHelper.Lerp((float)mRandom.NextDouble(), MIN_SEARCHING_THRUSTER, MAX_SEARCHING_THRUSTER);
         }

@@ -32,7 +32,7 @@ namespace Shooter
 
         /// <summary>
         /// Runs on a thread-pool thread. The first tick stops emission and re-arms for 1000 ms, and
-        /// the second tick destroys, about 1.2 s in total.
+        /// the second tick stops the timer and destroys, about 1.2 s in total.
         /// </summary>
         void mTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -43,6 +43,7 @@ namespace Shooter
             }
             else
             {
+                mTimer.Stop();
                 Destroy();
             }
         }

@@ -23,7 +23,7 @@ namespace Shooter
 		System.Timers.Timer mTimer;
 		float mFadeOutTime = 1.5f;
 		float mFadeOutCountdown;
-		bool mIsFadingOut;
+		volatile bool mIsFadingOut;
 		Color mOriginalColor;
 
 		public Metal(Vector2 position, World world, int amount, Vector2 force) : base(position)
@@ -60,6 +60,7 @@ namespace Shooter
 
 		void mTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			mTimer.Stop();
 			mFadeOutCountdown = mFadeOutTime;
 			mIsFadingOut = true;
 		}

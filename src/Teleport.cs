@@ -34,8 +34,8 @@ namespace Shooter
         }
 
         /// <summary>
-        /// The first tick stops emission and stretches the interval. The second tick destroys the
-        /// entity. The timer is not stopped, so later ticks call Destroy again.
+        /// The first tick stops emission and stretches the interval. The second tick stops the timer
+        /// and destroys the entity.
         /// </summary>
         void mTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -46,6 +46,7 @@ namespace Shooter
             }
             else
             {
+                mTimer.Stop();
                 Destroy();
             }
         }

@@ -79,8 +79,8 @@ namespace Shooter
 
         void mRefireTimer_elapsed(object sender, ElapsedEventArgs e)
         {
-            // The timer is not stopped here and keeps its AutoReset default, so it keeps ticking
-            // after each fire.
+            // Stopped before the flag is set, so a shot fired right after keeps its own timer.
+            mRefireTimer.Stop();
             mIsCooldowned = true;
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -80,6 +82,48 @@ namespace Shooter.Tests
                 // The dropped metal is drawn in by the tractor beam and picked up.
                 mGame.FramesUntil(() => player.Metal > metal + 10, 300);
             });
+        }
+
+        [Fact]
+        public void TeleportsShotsExplosionsMetalAndEnemiesAreLetGoOnceDestroyed()
+        {
+            WeakReference[] destroyed = null;
+            mGame.Run(() =>
+            {
+                mGame.Quiet();
+                destroyed = SpawnWhatIsDestroyed();
+                // The metal goes last: it starts to fade after 10 s, for 1.5 s.
+                FramesWithoutEnemies(900, () => destroyed.All(entity => !((Entity)entity.Target).Alive));
+                mGame.Frames(1);
+            });
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.Empty(destroyed.Where(entity => entity.IsAlive).Select(entity => entity.Target.GetType().Name));
+        }
+
+        /// <summary>
+        /// Spawns, away from the player, a teleport, a shot, an explosion and a metal drop, which
+        /// destroy themselves, and a searching enemy, which the frames take out. Only weak
+        /// references come back, so that nothing here keeps them.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        WeakReference[] SpawnWhatIsDestroyed()
+        {
+            Vector2 at = mGame.Player.Body.Position;
+            Entity[] entities =
+            {
+                new Teleport(at + new Vector2(5, 0), Universe.World),
+                new Bullet(at + new Vector2(0, -5), -Vector2.UnitY, Universe.World, mGame.Player, 20),
+                new Explosion(at + new Vector2(-5, 0), Universe.World),
+                new Metal(at + new Vector2(20, 0), Universe.World, 1, Vector2.Zero),
+                new Enemy(at + new Vector2(30, 0), Universe.World),
+            };
+            foreach (Entity entity in entities)
+            {
+                mGame.Universe.Spawn(entity);
+            }
+            return entities.Select(entity => new WeakReference(entity)).ToArray();
         }
 
         void FireAt(Player player, Enemy enemy)
