@@ -127,6 +127,16 @@ namespace Shooter.Tests
         }
 
         /// <summary>
+        /// Counts the pixels within the area of the frame last drawn that match.
+        /// </summary>
+        public int CountPixels(Rectangle area, Func<Color, bool> match)
+        {
+            Color[] pixels = new Color[area.Width * area.Height];
+            Game1.Instance.GraphicsDevice.GetBackBufferData(area, pixels, 0, pixels.Length);
+            return pixels.Count(match);
+        }
+
+        /// <summary>
         /// Takes the enemies out, stops the player where no enemy spawns and the mothership is out
         /// of reach, and lets the beam pull in what it holds, so that nothing comes between a test
         /// and what it looks at.

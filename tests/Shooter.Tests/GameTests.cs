@@ -85,6 +85,24 @@ namespace Shooter.Tests
         }
 
         [Fact]
+        public void AnExplosionsRingGrowsFromWhereItGoesOff()
+        {
+            mGame.Run(() =>
+            {
+                mGame.Quiet();
+                // Clear of the ship, which the view centres on.
+                Vector2 at = mGame.Player.Body.Position + new Vector2(4, 0);
+                mGame.Universe.CreateExplosion(at);
+                FramesWithoutEnemies(30, () => false);
+                Point centre = (at * 64 + mGame.Universe.Camera.CameraPosition).ToPoint();
+                // Half a second in, the white ring is half its 128 pixels wide. Its particles have
+                // no blue, so they hide none of it, only dim it.
+                int ring = mGame.CountPixels(new Rectangle(centre.X - 64, centre.Y - 64, 128, 128), c => c.B > 0);
+                Assert.InRange(ring, 64 * 64 / 2, 68 * 68);
+            });
+        }
+
+        [Fact]
         public void TeleportsShotsExplosionsMetalAndEnemiesAreLetGoOnceDestroyed()
         {
             WeakReference[] destroyed = null;

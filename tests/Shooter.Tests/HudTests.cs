@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -31,16 +30,6 @@ namespace Shooter.Tests
                 Game1.Instance.HUD.Update(new KeyboardState(key));
                 Game1.Instance.HUD.Update(new KeyboardState());
             }
-        }
-
-        /// <summary>
-        /// Counts the pixels within the area of the frame last drawn that match.
-        /// </summary>
-        int CountPixels(Rectangle area, Func<Color, bool> match)
-        {
-            Color[] pixels = new Color[area.Width * area.Height];
-            Game1.Instance.GraphicsDevice.GetBackBufferData(area, pixels, 0, pixels.Length);
-            return pixels.Count(match);
         }
 
         [Fact]
@@ -108,7 +97,7 @@ namespace Shooter.Tests
                 // Most of the panel is the HUD's background colour.
                 Rectangle panel = new Rectangle(440, 30, 560, 255);
                 Color background = new Color(32, 48, 80);
-                Func<bool> shown = () => CountPixels(panel, c => c == background) > panel.Width * panel.Height / 2;
+                Func<bool> shown = () => mGame.CountPixels(panel, c => c == background) > panel.Width * panel.Height / 2;
                 Assert.False(shown());
                 Press(Keys.I);
                 mGame.Frames(1);
@@ -127,7 +116,7 @@ namespace Shooter.Tests
                 mGame.Quiet();
                 // The message's yellow letters, in a strip clear of the other texts.
                 Rectangle strip = new Rectangle(80, 200, 700, 40);
-                Func<bool> shown = () => CountPixels(strip, c => c.R > 200 && c.G > 200 && c.B < 100) > 500;
+                Func<bool> shown = () => mGame.CountPixels(strip, c => c.R > 200 && c.G > 200 && c.B < 100) > 500;
                 Assert.False(shown());
                 Stopwatch watch = Stopwatch.StartNew();
                 Press(Keys.W);
