@@ -73,6 +73,7 @@ namespace Shooter
                 if(mCameraPan.Elapsed >= mCameraPan.Time)
                 {
                     mIsPlayingCameraPan = false;
+                    mCameraPan.Elapsed = mCameraPan.Time;
                 }
                 // Subtracting the target from the screen center places the target at the center.
                 // The two view translations net to CameraPosition, e.g. center (400,240) and

@@ -225,9 +225,7 @@ namespace Shooter
         protected void BeginStateSearching(EState prevState)
         {
             mDirection = RandomNormalizedVector();
-            // Lerp's first argument is the start value, so the random number and the limits are in
-            // swapped positions here; the result is not confined to 0.3 to 0.65.
-            Engine.ThrusterOutput = MathHelper.Lerp((float)mRandom.NextDouble(), MIN_SEARCHING_THRUSTER, MAX_SEARCHING_THRUSTER);
+            Engine.ThrusterOutput = MathHelper.Lerp(MIN_SEARCHING_THRUSTER, MAX_SEARCHING_THRUSTER, (float)mRandom.NextDouble());
             mCurrentTarget = Universe.GetInstance().Player;
             mChangeDirectionTimer.Interval = 1500.0f;
             mChangeDirectionTimer.Start();
@@ -262,7 +260,7 @@ namespace Shooter
                 return;
             }
             mDirection = RandomNormalizedVector();
-            Engine.ThrusterOutput = MathHelper.Lerp((float)mRandom.NextDouble(), MIN_SEARCHING_THRUSTER, MAX_SEARCHING_THRUSTER);
+            Engine.ThrusterOutput = MathHelper.Lerp(MIN_SEARCHING_THRUSTER, MAX_SEARCHING_THRUSTER, (float)mRandom.NextDouble());
         }
 
         public override void Draw(GameTime delta, SpriteBatch spriteBatch)
