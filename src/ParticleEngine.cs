@@ -6,11 +6,6 @@ using System.Linq;
 
 namespace Shooter
 {
-	using Microsoft.Xna.Framework.Graphics;
-	using Microsoft.Xna.Framework;
-	using System.Collections.Generic;
-	using System;
-
 	public enum ParticleType
 	{
 		Default,
@@ -53,11 +48,9 @@ namespace Shooter
 		public void Update(bool spawnnew)
 		{
 			// The count is fixed per engine and is added every tick whenever spawnnew is true.
-			int total = amount;
-			
 			//creates new particles as defined by the amount
 			if(spawnnew)
-				for (int i = 0; i < total; i++)
+				for (int i = 0; i < amount; i++)
 				{
 					//add every particle to the generation queue (to be rendered)
 					particles.Add(GenerateNewParticle());
@@ -84,13 +77,13 @@ namespace Shooter
 			//as defined by the main xna project.
 			Vector2 position = EmitterLocation;
 			//random generation of possibly direct particles distribution
-			Vector2 direction = new Vector2(1 * ((float)(random.NextDouble() * 2.0 - 1.0)), 1 * ((float)((random.NextDouble() * 2.0) - 1.0)));
-			//rotation speed is constant 0 but could be randomly added
-			float rotation = (float)0;
-			//minor random scaling for some lose distribution
-			float scale = 0.1f * (float)(random.NextDouble() * 2.0 - 1.0);
-			//random speed so no particle stream emerges.
-			float speed = (float)random.NextDouble();
+			Vector2 direction = new Vector2((float)(random.NextDouble() * 2.0 - 1.0), (float)(random.NextDouble() * 2.0 - 1.0));
+			//starting angle is constant 0 but could be randomly added
+			float angle = 0;
+			//minor random spin, either way
+			float angularVelocity = 0.1f * (float)(random.NextDouble() * 2.0 - 1.0);
+			//random size so no particle stream emerges.
+			float size = (float)random.NextDouble();
 			//default coloring for the model
 			Color color = Color.White;
 
@@ -104,14 +97,14 @@ namespace Shooter
 					break;
 				case ParticleType.Teleport:
 					color = new Color(1.0f, 0.0f, 1.0f);
-					// Teleport and explosion particles get a fixed speed and a wider spread;
+					// Teleport and explosion particles get a fixed size and a wider spread;
 					// explosions spread furthest (2x).
-					speed = 1.5f;
+					size = 1.5f;
 					direction *= 1.5f;
 					break;
 				case ParticleType.Explosion:
 					color = new Color(0.75f, 0.0f, 0.0f);
-					speed = 1.5f;
+					size = 1.5f;
 					direction *= 2.0f;
 					break;
 			}
@@ -120,7 +113,7 @@ namespace Shooter
 			int lifetime = 40 + random.Next(40);
 
 			//pass the generated particle on to been added
-			return new Particle(texture, position, direction, rotation, scale, color, speed, lifetime, this.degen, this.type);
+			return new Particle(texture, position, direction, angle, angularVelocity, color, size, lifetime, this.degen, this.type);
 		}
 
 		//main draw called by the main project per tick to place particles to screen
