@@ -22,10 +22,10 @@ namespace Shooter
             mBody = BodyFactory.CreateRectangle(world, 0.25f, 0.25f, 1.0f, position);
             mBody.BodyType = BodyType.Dynamic;
             mBody.LinearDamping = 0.0f;
-            mBody.CollisionCategories = (Category)Category.Cat2;
+            mBody.CollisionCategories = Category.Cat2;
             // Player shots hit only Cat3 and other shots hit only Cat1, so neither side damages
             // itself.
-            mBody.CollidesWith = owner is Player ? (Category)Category.Cat3 : (Category)Category.Cat1;
+            mBody.CollidesWith = owner is Player ? Category.Cat3 : Category.Cat1;
             mBody.UserData = this;
             mOwner = owner;
             mColor = owner is Player ? Color.Yellow : Color.White;
@@ -33,7 +33,7 @@ namespace Shooter
 
             // This is a one-off force applied on the first step; with zero damping the bullet
             // never slows down.
-            mBody.ApplyForce(direction * (float)strength);
+            mBody.ApplyForce(direction * strength);
             mBody.OnCollision += mBody_OnCollision;
             
             // Self-destructs after 1.5 s of wall-clock time; the callback runs on a thread-pool

@@ -36,12 +36,12 @@ namespace Shooter
 			// Size grows with amount: an amount of 3 gives a scale of 0.8 + 0.6 = 1.4.
 			Scale += amount * 0.2f;
 			mBody = BodyFactory.CreateCircle(world, 0.05f * Scale, 1.0f, position);
-			mBody.CollisionCategories = (Category)Category.Cat4;
+			mBody.CollisionCategories = Category.Cat4;
 			// Metal also collides with other metal, so drops push each other apart.
-			mBody.CollidesWith = (Category)(Category.Cat1
+			mBody.CollidesWith = Category.Cat1
 				| Category.Cat3
 				| Category.Cat4
-				| Category.Cat5);
+				| Category.Cat5;
 			mBody.BodyType = BodyType.Dynamic;
 			mBody.LinearDamping = 1.0f;
 
@@ -51,7 +51,7 @@ namespace Shooter
 
 			// After 10 seconds the fade-out starts; the Elapsed handler runs on a thread-pool
 			// thread, not the game loop.
-			mTimer = new System.Timers.Timer(1.0 * 10000.0);
+			mTimer = new System.Timers.Timer(10000.0);
 			mTimer.Start();
 			mTimer.Elapsed += mTimer_Elapsed;
 
