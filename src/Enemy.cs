@@ -191,9 +191,8 @@ namespace Shooter
             Engine.Thrust(mDirection);
 
             float distSqr = (mCurrentTarget.Position - mPosition).LengthSquared();
-            // The firing range is hard-coded at 500 px, which matches ATTACK_RADIUS. The enemy
-            // does not fire while the target is frozen.
-            if (distSqr < 500 * 500 && !mCurrentTarget.Frozen)
+            // The enemy fires within ATTACK_RADIUS, but not while the target is frozen.
+            if (distSqr < ATTACK_RADIUS * ATTACK_RADIUS && !mCurrentTarget.Frozen)
             {
                 Weapon.Fire();
             }

@@ -17,8 +17,7 @@ namespace Shooter
 
 		protected Missile.EMissileState mCurrentState;
 		/// <summary>
-		/// Not used by the code shown; the search radius comes from 90000, which is 300 squared, in
-		/// render units.
+		/// How near, in render units, a traveling missile finds a target.
 		/// </summary>
 		protected const float SEEKING_DIST = 300.0f;
 		protected Ship mCurrentTarget;
@@ -138,8 +137,8 @@ namespace Shooter
 
 		void UpdateTraveling(GameTime delta)
 		{
-			// The search is limited to 300 render units, since 300 squared is 90000.
-			float closestDisSquared = 90000;
+			// The search is limited to SEEKING_DIST, compared squared.
+			float closestDisSquared = SEEKING_DIST * SEEKING_DIST;
 			Ship closestShip = null;
 
 			List<Ship> ships = Universe.GetInstance().Ships;

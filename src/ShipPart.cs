@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Content;
 namespace Shooter
 {
     /// <summary>
-    /// A component carried by a Ship; weight is stored but not used in the code shown.
+    /// A component carried by a Ship; its weight is added to the ship's mass.
     /// </summary>
     public class ShipPart
     {
