@@ -15,7 +15,7 @@ namespace Shooter
 			Seeking,
 		}
 
-		protected Missile.EMissileState mCurrentState;
+		protected EMissileState mCurrentState;
 		/// <summary>
 		/// How near, in render units, a traveling missile finds a target.
 		/// </summary>
@@ -39,7 +39,7 @@ namespace Shooter
             mTexture = content.Load<Texture2D>("Rocket");
         }
 
-		public void ChangeState(Missile.EMissileState newState)
+		public void ChangeState(EMissileState newState)
 		{
 			// mCurrentState starts at its default value Traveling, so this first call does
 			// nothing.
@@ -55,7 +55,7 @@ namespace Shooter
 			}
 		}
 		
-		protected void BeginState(Missile.EMissileState oldState)
+		protected void BeginState(EMissileState oldState)
 		{
 			switch (mCurrentState)
 			{
@@ -69,15 +69,15 @@ namespace Shooter
 			}
 		}
 		
-		void BeginStateTraveling(Missile.EMissileState oldState)
+		void BeginStateTraveling(EMissileState oldState)
 		{
 		}
 		
-		void BeginStateSeeking(Missile.EMissileState oldState)
+		void BeginStateSeeking(EMissileState oldState)
 		{
 		}
 
-		protected void EndState(Missile.EMissileState newState)
+		protected void EndState(EMissileState newState)
 		{
 			switch (mCurrentState)
 			{
@@ -91,11 +91,11 @@ namespace Shooter
 			}
 		}
 		
-		void EndStateTraveling(Missile.EMissileState newState)
+		void EndStateTraveling(EMissileState newState)
 		{
 		}
 		
-		void EndStateSeeking(Missile.EMissileState newState)
+		void EndStateSeeking(EMissileState newState)
 		{
 		}
 
