@@ -142,25 +142,25 @@ namespace Shooter
             batch.Draw(mHealth, mHudPos + new Vector2(106, 18), new Rectangle(0, 0, (int)(mHealth.Width * ((float)mPlayer.Health / (float)mPlayer.MaxHealth)), mHealth.Height),
                 Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
 
-            string t = mPlayer.Metal.ToString();
-            Vector2 mp = new Vector2(150, 35);
+            string metal = mPlayer.Metal.ToString();
+            Vector2 metalPos = new Vector2(150, 35);
             // Four copies offset by one pixel in each direction draw a black outline behind the
             // white text.
-            batch.DrawString(mFont, t, mHudPos + mp + new Vector2(-1, 0), Color.Black);
-            batch.DrawString(mFont, t, mHudPos + mp + new Vector2(1, 0), Color.Black);
-            batch.DrawString(mFont, t, mHudPos + mp + new Vector2(0, -1), Color.Black);
-            batch.DrawString(mFont, t, mHudPos + mp + new Vector2(0, 1), Color.Black);
-            batch.DrawString(mFont, t, mHudPos + new Vector2(150, 35), Color.White);
+            batch.DrawString(mFont, metal, mHudPos + metalPos + new Vector2(-1, 0), Color.Black);
+            batch.DrawString(mFont, metal, mHudPos + metalPos + new Vector2(1, 0), Color.Black);
+            batch.DrawString(mFont, metal, mHudPos + metalPos + new Vector2(0, -1), Color.Black);
+            batch.DrawString(mFont, metal, mHudPos + metalPos + new Vector2(0, 1), Color.Black);
+            batch.DrawString(mFont, metal, mHudPos + metalPos, Color.White);
 
             string health = mPlayer.Health + "/" + mPlayer.MaxHealth;
             // In god mode the label replaces the numbers, since TakeDamage ignores damage then.
             health = mPlayer.IsGodMode ? "IDDQD" : health;
-            Vector2 mHp = new Vector2(150, 10);
-            batch.DrawString(mFont, health, mHudPos + mHp + new Vector2(-2, 0), Color.Black);
-            batch.DrawString(mFont, health, mHudPos + mHp + new Vector2(2, 0), Color.Black);
-            batch.DrawString(mFont, health, mHudPos + mHp + new Vector2(0, -2), Color.Black);
-            batch.DrawString(mFont, health, mHudPos + mHp + new Vector2(0, 2), Color.Black);
-            batch.DrawString(mFont, health, mHudPos + mHp, Color.White);
+            Vector2 healthPos = new Vector2(150, 10);
+            batch.DrawString(mFont, health, mHudPos + healthPos + new Vector2(-2, 0), Color.Black);
+            batch.DrawString(mFont, health, mHudPos + healthPos + new Vector2(2, 0), Color.Black);
+            batch.DrawString(mFont, health, mHudPos + healthPos + new Vector2(0, -2), Color.Black);
+            batch.DrawString(mFont, health, mHudPos + healthPos + new Vector2(0, 2), Color.Black);
+            batch.DrawString(mFont, health, mHudPos + healthPos, Color.White);
 
             if (mPlayer.CanBuy)
             {
