@@ -518,10 +518,10 @@ namespace Shooter
                 else
                 {
                     // Apply physics
-                    Vector2 direction2 = mPosition - beamingMetalList[i].Position;
+                    Vector2 pullDirection = mPosition - beamingMetalList[i].Position;
   
-                    direction2.Normalize();
-                    beamingMetalList[i].Body.ApplyForce(direction2 * mTractorBeamStrength);
+                    pullDirection.Normalize();
+                    beamingMetalList[i].Body.ApplyForce(pullDirection * mTractorBeamStrength);
 
                     beamingMetalList[i].IsGettingBeamed = true;
                 }
