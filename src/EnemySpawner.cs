@@ -34,7 +34,6 @@ namespace Shooter
         }
         void SpawnEnemy()
         {
-			Universe instance = Universe.GetInstance();
             Vector2 pos = RandVect(mRandomSpawnArea.Min, mRandomSpawnArea.Max);
 			// The teleport effect is placed at the same spot as the enemy.
 			Universe.GetInstance().Spawn(new Enemy(pos, Universe.World));
